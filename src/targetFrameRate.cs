@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class targetFrameRate : MonoBehaviour {
+
+	// Use this for initialization
+	void Awake(){
+	}
+}
