@@ -17,9 +17,7 @@ public class FadeCtrl : MonoBehaviour {
 	}
 
 	void Update () {
-		// target は 0 か 1 なので、0～1 に収めればちょうど止まる
-		float step = Time.deltaTime / FADE_TIME;
-		fadealpha = Mathf.Clamp01(target > fadealpha ? fadealpha + step : fadealpha - step);
+		fadealpha = Mathf.MoveTowards(fadealpha, target, Time.deltaTime / FADE_TIME);
 		widget.alpha = fadealpha;
 	}
 

@@ -17,19 +17,21 @@ public class SocialController : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Shares a fixed text and link through SocialConnector; the message and url fields are not
-	/// read here.
+	/// Shares the message and url fields through SocialConnector.
 	/// </summary>
 	public void DoShare(){
-		SocialConnector.Share("test","http://google.com");
+		SocialConnector.Share(message, url);
 	}
 	public void OnTwitter () {
+		Application.OpenURL("https://twitter.com/intent/tweet?text=" + System.Uri.EscapeDataString(message) + "&url=" + System.Uri.EscapeDataString(url));
 	}
 	
 	public void OnFacebook(){
+		Application.OpenURL("https://www.facebook.com/sharer/sharer.php?u=" + System.Uri.EscapeDataString(url) + "&quote=" + System.Uri.EscapeDataString(message));
 	}
 
 	public void OnLine () {
+		Application.OpenURL("https://line.me/R/msg/text/?" + System.Uri.EscapeDataString(message + " " + url));
 	}
 	
 	public void OpenPanel (){

@@ -132,6 +132,7 @@ public class StageSelectController : MonoBehaviour {
 		}else{
 			// The stage comes from the saved "stg_type" string; LoadGame parses it as an integer,
 			// so it must hold only digits.
+			PlayerPrefs.SetString("stg_type", nowStage.ToString());
 			string stage_number = PlayerPrefs.GetString("stg_type", string.Empty);
 			
 			DoFadeOut();

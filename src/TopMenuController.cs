@@ -139,7 +139,7 @@ public class TopMenuController : MonoBehaviour {
 
 	public void ToggleMapPanel(){
 		if(map_panel.activeSelf){
-			map_panel.SetActive(true);
+			map_panel.SetActive(false);
 		}else{
 			map_panel.SetActive(true);
 		}

@@ -4,5 +4,6 @@ public class targetFrameRate : MonoBehaviour {
 
 	// Use this for initialization
 	void Awake(){
+		Application.targetFrameRate = 60;
 	}
 }

@@ -84,6 +84,11 @@ namespace UnityEngine
 			return null;
 		}
 
+		public T[] GetComponents<T>() where T : Component
+		{
+			return components.OfType<T>().Where(c => !c.destroyed).ToArray();
+		}
+
 		public T GetComponentInChildren<T>() where T : Component
 		{
 			if (!activeInHierarchy) return null;
