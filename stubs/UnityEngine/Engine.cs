@@ -49,7 +49,7 @@ namespace UnityEngine
 		// Keeps an object out of the scene, as a prefab asset that Instantiate copies.
 		public static GameObject MakePrefab(GameObject go) { go.isAsset = true; return go; }
 
-		// Runs one frame of dt real seconds: FixedUpdate and physics each 0.02 s of game time, Start,
+		// Runs one frame of dt real seconds: Start, FixedUpdate and physics each 0.02 s of game time,
 		// Update, coroutines, then the end-of-frame destroys and level load.
 		public static void Step(float dt)
 		{
@@ -58,12 +58,15 @@ namespace UnityEngine
 			Time.unscaledTime += dt;
 			float scaled = dt * Time.timeScale;
 			Time.time += scaled;
+			Time.deltaTime = scaled;
 			fixedClock += scaled;
+			foreach (Behaviour b in Behaviours())
+				if (!b.started) { b.started = true; object r = Call(b, "Start"); if (r is IEnumerator e) ((MonoBehaviour)b).StartCoroutine(e); }
 			while (fixedClock >= Time.fixedDeltaTime)
 			{
 				fixedClock -= Time.fixedDeltaTime;
 				Time.deltaTime = Time.fixedDeltaTime;
-				foreach (Behaviour b in Behaviours()) Call(b, "FixedUpdate");
+				foreach (Behaviour b in Behaviours()) if (b.started) Call(b, "FixedUpdate");
 				foreach (GameObject go in ActiveObjects())
 				{
 					Rigidbody2D rb = go.GetComponent<Rigidbody2D>();
@@ -71,8 +74,6 @@ namespace UnityEngine
 				}
 			}
 			Time.deltaTime = scaled;
-			foreach (Behaviour b in Behaviours())
-				if (!b.started) { b.started = true; object r = Call(b, "Start"); if (r is IEnumerator e) ((MonoBehaviour)b).StartCoroutine(e); }
 			foreach (Behaviour b in Behaviours()) if (b.started) Call(b, "Update");
 			foreach (Coroutine co in coroutines.ToList())
 			{
