@@ -31,16 +31,18 @@ public static class Program
 		Stopwatch clock = Stopwatch.StartNew();
 		double next = 0;
 		int wait = 0;
+		// Commands apply between frames as they come; "frames N" holds the next ones for N frames.
 		while (true)
 		{
-			if (wait > 0) wait--;
-			else if (lines.TryTake(out string line))
+			string line = null;
+			while (wait == 0 && lines.TryTake(out line) && line.Trim() != "quit")
 			{
 				Console.WriteLine("> " + line);
-				if (line.Trim() == "quit") break;
 				try { wait = Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries)); }
 				catch (Exception e) { Console.WriteLine("? " + e.Message); }
 			}
+			if (line != null && line.Trim() == "quit") break;
+			if (wait > 0) wait--;
 			float dt = 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60);
 			Engine.Step(dt);
 			next += dt;
@@ -66,11 +68,12 @@ public static class Program
 			case "": return 0;
 			case "load": Scenes.OldPlayer = w.Length > 2 && w[2] == "PlayerCtrl"; Application.LoadLevel(w[1]); return 0;
 			case "frames": return int.Parse(w[1]);
-			case "show": Show(w.Length > 1 ? Find(w[1]) : null); return 0;
+			case "show": Show(w.Length > 1 ? Find(string.Join(" ", w.Skip(1))) : null); return 0;
 			case "click": Click(Find(w[1]), w[2], w.Length > 3 ? w[3] : null); return 0;
 			case "key": if (w[2] == "down") Input.PressKey(w[1]); else Input.ReleaseKey(w[1]); return 0;
 			case "touch": Input.AddTouch(F(w[1]), F(w[2])); return 0;
 			case "untouch": Input.ClearTouches(); return 0;
+			case "type": Find(w[1]).GetComponent<UIInput>().value = string.Join(" ", w.Skip(2)); return 0;
 			case "mouse": Input.Click(F(w[1]), F(w[2])); return 0;
 			case "hit": Engine.Collide(Find(w[1]), Find(w[2]), "Enter"); return 0;
 			case "trigger": Engine.Trigger(Find(w[1]), Find(w[2]), "Enter"); return 0;
@@ -111,13 +114,20 @@ public static class Program
 	// The active objects with what they show, or one object and its scripts' public fields.
 	static void Show(GameObject only)
 	{
-		Console.WriteLine("scene " + Engine.LoadedLevel);
+		Console.WriteLine("scene " + Engine.LoadedLevel + ", frame rate " + Application.targetFrameRate);
 		foreach (GameObject go in only != null ? new[] { only } : Engine.ActiveObjects().Where(go => go.transform.parent == null))
 			Print(go, 0, only != null);
 		GameObject gs = GameObject.Find("GameSystemController");
 		GameSystemController g = gs == null ? null : gs.GetComponent<GameSystemController>();
 		if (g != null)
 			Console.WriteLine("game state " + g.state + ", life " + g.Life + ", time " + g.playTimer.ToString("0.00") + ", coins " + g.CoinG + "/" + g.CoinS + "/" + g.CoinC);
+	}
+
+	// A serializable settings object shows its fields, as the inspector does.
+	static string Describe(object v)
+	{
+		if (v == null || !v.GetType().IsDefined(typeof(SerializableAttribute), false) || v.GetType().Namespace != null) return "" + v;
+		return "{ " + string.Join(", ", v.GetType().GetFields().Select(f => f.Name + " " + f.GetValue(v))) + " }";
 	}
 
 	static void Print(GameObject go, int depth, bool fields)
@@ -133,13 +143,14 @@ public static class Program
 			else if (c is Rigidbody2D || c is MonoBehaviour && !(c is UIWidget)) parts.Add(c.GetType().Name);
 		}
 		if (go.GetComponent<UIWidget>() == null && go.transform.position != Vector3.zero) parts.Add("at " + go.transform.position);
+		if (go.transform.rotation.eulerAngles != Vector3.zero) parts.Add("rotation " + go.transform.rotation.eulerAngles);
 		if (go.transform.localScale != Vector3.one) parts.Add("scale " + go.transform.localScale.x.ToString("0.00"));
 		if (go.GetComponent<FadeCtrl>() != null) parts.Add("fade " + go.GetComponent<FadeCtrl>().fadealpha.ToString("0.00"));
 		Console.WriteLine(new string(' ', depth * 2) + go.name + (parts.Count > 0 ? ": " + string.Join(", ", parts) : ""));
 		if (fields)
 			foreach (MonoBehaviour b in go.GetComponents<Component>().OfType<MonoBehaviour>())
 				foreach (FieldInfo f in b.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
-					Console.WriteLine(new string(' ', depth * 2 + 2) + b.GetType().Name + "." + f.Name + " = " + f.GetValue(b));
+					Console.WriteLine(new string(' ', depth * 2 + 2) + b.GetType().Name + "." + f.Name + " = " + Describe(f.GetValue(b)));
 		foreach (Transform child in go.transform) Print(child.gameObject, depth + 1, false);
 	}
 }

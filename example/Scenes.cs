@@ -86,7 +86,7 @@ public static class Scenes
 		UIScrollView scroll = Add<UIScrollView>("StageScrollView", stageUi);
 		UIGrid grid = Add<UIGrid>("StageGrid", scroll.gameObject);
 		grid.gameObject.AddComponent<UICenterOnChild>();
-		for (int i = 1; i <= 4; i++) Add<UISprite>("stage_select" + i, grid.gameObject);
+		for (int i = 1; i <= 4; i++) Add<UISprite>("stage_select" + i, grid.gameObject).transform.localPosition = new Vector3(300 * (i - 1), 0, 0);
 		foreach (string n in new[] { "Next", "Prev", "Glow_n", "Glow_p" }) Add<UISprite>(n, stageUi);
 		Label("errorMessage", stageUi);
 

@@ -167,11 +167,13 @@ public class UserStaminaController : MonoBehaviour {
 			// 何か返答があった場合
 			if (result.text != string.Empty && result.text.IndexOf("NG") == -1) {
 				try {
-					// "BAN" anywhere in the reply sets the flag and reloads TopMenu; clearing an
+					// "BAN" anywhere in the reply sets the flag and reloads TopMenu once; clearing an
 					// existing flag also reloads TopMenu.
 					if(result.text.IndexOf("BAN") >= 0) {
+						if (PlayerPrefs.GetInt("ban_user", 0) != 1) {
 						PlayerPrefs.SetInt("ban_user", 1);				
 						Application.LoadLevel ("TopMenu");
+						}
 					} else {
 						if (PlayerPrefs.GetInt("ban_user", 0) == 1) {
 							PlayerPrefs.SetInt("ban_user", 0);				
