@@ -60,8 +60,7 @@ app.MapPost("/runner/c_user_stamina", async (HttpRequest req) =>
 {
     var form = await Form(req);
     string uid = form["uid"];
-    if (string.IsNullOrEmpty(uid)) return "NG";
-    if (bans.Contains(uid)) return "BAN";
+    if (Refusal(uid) is string refusal) return refusal;
     lock (sync)
     {
         var s = GetStamina(uid);
@@ -74,8 +73,7 @@ app.MapPost("/runner/c_user_stamina/stamina_use", async (HttpRequest req) =>
 {
     var form = await Form(req);
     string uid = form["uid"];
-    if (string.IsNullOrEmpty(uid)) return "NG";
-    if (bans.Contains(uid)) return "BAN";
+    if (Refusal(uid) is string refusal) return refusal;
     lock (sync)
     {
         var s = GetStamina(uid);
@@ -99,8 +97,7 @@ app.MapPost("/runner/c_result", async (HttpRequest req) =>
 {
     var form = await Form(req);
     string uid = form["uid"];
-    if (string.IsNullOrEmpty(uid)) return "NG";
-    if (bans.Contains(uid)) return "BAN";
+    if (Refusal(uid) is string refusal) return refusal;
     string[] salts;
     lock (sync) { salts = handedOutTimes.ToArray(); }
     for (int i = salts.Length - 1; i >= 0; i--)
@@ -125,6 +122,9 @@ app.MapPost("/runner/c_result", async (HttpRequest req) =>
 app.MapPost("/runner/c_game_over", () => "0");
 
 app.Run();
+
+// NG for a missing uid, BAN for a banned one, else null.
+string Refusal(string uid) => string.IsNullOrEmpty(uid) ? "NG" : bans.Contains(uid) ? "BAN" : null;
 
 // Caller holds the lock. Gives one point back per full 5 minutes while below the maximum.
 Stamina GetStamina(string uid)
