@@ -106,7 +106,7 @@ public static class Program
 		{
 			Type t = p.ParameterType;
 			value = t == typeof(GameObject) ? Find(arg) : t == typeof(Transform) ? Find(arg).transform
-				: t == typeof(bool) ? bool.Parse(arg) : t == typeof(int) ? int.Parse(arg) : t == typeof(float) ? F(arg) : arg;
+				: t.IsEnum ? Enum.Parse(t, arg) : t == typeof(bool) ? bool.Parse(arg) : t == typeof(int) ? int.Parse(arg) : t == typeof(float) ? F(arg) : arg;
 		}
 		target.SendMessage(method, value);
 	}

@@ -874,6 +874,7 @@ public class UIController : MonoBehaviour	{
 				}
 				else if(serv.state == HttpConnector.State.NOTREACHABLE)
 				{
+					preState = gsc.state;
 					gsc.state = GameSystemController.State.ERROR_NETWORK;
 					httpConnectPhase = 0;
 				}

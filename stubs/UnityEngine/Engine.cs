@@ -42,7 +42,7 @@ namespace UnityEngine
 			loading = true;
 			try { Scenes[name](); }
 			finally { loading = false; }
-			AwakePending();
+			foreach (GameObject go in objects.Where(o => o.transform.parent == null).ToList()) Awake(go);
 			FlushDestroyed();
 		}
 
@@ -103,12 +103,20 @@ namespace UnityEngine
 				.Where(b => b.enabled && b.awoken && !b.destroyed).Cast<Behaviour>().ToList();
 		}
 
-		internal static void AwakePending()
+		// Awake runs once for each component of an active object in the scene, when it is added or
+		// its object first becomes active.
+		internal static void Awake(GameObject go)
 		{
-			if (loading) return;
-			foreach (GameObject go in ActiveObjects())
-				foreach (Component c in go.components.ToList())
-					if (!c.awoken && go.activeInHierarchy && !c.destroyed) { c.awoken = true; Call(c, "Awake"); }
+			if (loading || !go.inScene || !go.activeInHierarchy) return;
+			foreach (Component c in go.components.ToList()) Awake(c);
+			foreach (Transform child in go.transform) Awake(child.gameObject);
+		}
+
+		internal static void Awake(Component c)
+		{
+			if (loading || c.awoken || c.destroyed || !c.go.inScene || !c.go.activeInHierarchy) return;
+			c.awoken = true;
+			Call(c, "Awake");
 		}
 
 		// Sends a message by name to each script on the object, private or public, with or without
@@ -222,7 +230,7 @@ namespace UnityEngine
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 						if (f.GetValue(o) is Object v && map.TryGetValue(v, out Object copy)) f.SetValue(o, copy);
 			}
-			if (awake) AwakePending();
+			if (awake) Awake(clone);
 			return clone;
 		}
 

@@ -30,7 +30,7 @@ namespace UnityEngine
 			GameObject clone = Engine.Clone((GameObject)original, false);
 			clone.transform.position = position;
 			clone.transform.rotation = rotation;
-			Engine.AwakePending();
+			Engine.Awake(clone);
 			return clone;
 		}
 		public static void Destroy(Object obj) { Engine.destroyQueue.Add(obj); }
@@ -73,7 +73,7 @@ namespace UnityEngine
 		{
 			if (active == value) return;
 			active = value;
-			if (value) Engine.AwakePending();
+			if (value) Engine.Awake(this);
 		}
 
 		public bool CompareTag(string t) { return tag == t; }
@@ -119,7 +119,7 @@ namespace UnityEngine
 		{
 			T c = new T();
 			Attach(c);
-			Engine.AwakePending();
+			Engine.Awake(c);
 			return c;
 		}
 
