@@ -54,7 +54,6 @@ namespace UnityEngine
 		public static void Step(float dt)
 		{
 			Time.frameCount++;
-			Time.unscaledDeltaTime = dt;
 			Time.unscaledTime += dt;
 			float scaled = dt * Time.timeScale;
 			Time.time += scaled;

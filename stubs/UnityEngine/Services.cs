@@ -15,7 +15,6 @@ namespace UnityEngine
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
 		public static float unscaledTime { get; internal set; }
-		public static float unscaledDeltaTime { get; internal set; }
 		public static float fixedDeltaTime { get { return 0.02f; } }
 		public static float timeScale { get; set; } = 1;
 		public static int frameCount { get; internal set; }
