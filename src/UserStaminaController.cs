@@ -171,8 +171,8 @@ public class UserStaminaController : MonoBehaviour {
 					// existing flag also reloads TopMenu.
 					if(result.text.IndexOf("BAN") >= 0) {
 						if (PlayerPrefs.GetInt("ban_user", 0) != 1) {
-						PlayerPrefs.SetInt("ban_user", 1);				
-						Application.LoadLevel ("TopMenu");
+							PlayerPrefs.SetInt("ban_user", 1);				
+							Application.LoadLevel ("TopMenu");
 						}
 					} else {
 						if (PlayerPrefs.GetInt("ban_user", 0) == 1) {
