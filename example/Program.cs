@@ -72,7 +72,7 @@ public static class Program
 			case "click": Click(Find(w[1]), w[2], w.Length > 3 ? w[3] : null); return 0;
 			case "key": if (w[2] == "down") Input.PressKey(w[1]); else Input.ReleaseKey(w[1]); return 0;
 			case "touch": Input.AddTouch(F(w[1]), F(w[2])); return 0;
-			case "untouch": Input.ClearTouches(); return 0;
+			case "untouch": if (w.Length > 1) Input.RemoveTouch(int.Parse(w[1])); else Input.ClearTouches(); return 0;
 			case "type": Find(w[1]).GetComponent<UIInput>().value = string.Join(" ", w.Skip(2)); return 0;
 			case "mouse": Input.Click(F(w[1]), F(w[2])); return 0;
 			case "hit": Engine.Collide(Find(w[1]), Find(w[2]), "Enter"); return 0;

@@ -168,7 +168,8 @@ public class PlayerCtrl : MonoBehaviour
 		MapObj = GameObject.Find("GoalObject/p_goal");
 		// パス名に変更を加えた場合は、ここもご修正を！！
 		if(MapObj != null){
-			MapSliderCtrl = GameObject.Find("MapBar").GetComponent<UISlider>();
+			GameObject mapBar = GameObject.Find("MapBar");
+			MapSliderCtrl = mapBar != null ? mapBar.GetComponent<UISlider>() : null;
 			if(MapSliderCtrl != null){
 				GoalPosX = MapObj.transform.position.x;
 				Debug.Log("goal pos = "+MapObj.transform.position);
@@ -294,7 +295,8 @@ public class PlayerCtrl : MonoBehaviour
     /// <summary>
     /// Returns true when a touch that began on the left half (Z, dash) or the right half (X, jump)
     /// is active. A touch's state stays ONCE until the touch count falls below its slot, so holding
-    /// a finger keeps returning true. Dash is refused while a jump is in progress.
+    /// a finger keeps returning true. When an earlier finger lifts, the next one moves into its slot
+    /// and that slot's side is read again. Dash is refused while a jump is in progress.
     /// </summary>
     bool MultiButtonChk(KeyCode kc){
 		int ts;
@@ -307,7 +309,8 @@ public class PlayerCtrl : MonoBehaviour
 		
 		ts = Input.touchCount;
 		if(ts >= 1){
-			if(Input.GetTouch(0).phase == TouchPhase.Began){
+			if(Input.GetTouch(0).phase == TouchPhase.Began || Input.GetTouch(0).fingerId != tc1.num){
+				tc1.num=Input.GetTouch(0).fingerId;
 				tc1.xy=Input.GetTouch(0).position;
 				int px = (int)(tc1.xy.x);
 				// Touches at exactly half the screen width count as RIGHT, which is jump.
@@ -322,7 +325,8 @@ public class PlayerCtrl : MonoBehaviour
 			tc1.state=keyPushState.NONE;
 		}
 		if(ts >= 2){
-			if(Input.GetTouch(1).phase == TouchPhase.Began){
+			if(Input.GetTouch(1).phase == TouchPhase.Began || Input.GetTouch(1).fingerId != tc2.num){
+				tc2.num=Input.GetTouch(1).fingerId;
 				tc2.xy=Input.GetTouch(1).position;
 				int px = (int)(tc2.xy.x);
 				if(px < (int)(Screen.width/2)){

@@ -312,7 +312,8 @@ public class PlayerCtrlNew : MonoBehaviour
 	private void MiniMapSet(){
 	    	MapObj = GameObject.Find("GoalObject/p_goal");
 	    	if (MapObj != null) {
-	      		MapSliderCtrl = GameObject.Find("MapBar").GetComponent<UISlider>();
+	      		GameObject mapBar = GameObject.Find("MapBar");
+	      		MapSliderCtrl = mapBar != null ? mapBar.GetComponent<UISlider>() : null;
 	      		if (MapSliderCtrl != null) {
 	        		GoalPosX = MapObj.transform.position.x;
 			}

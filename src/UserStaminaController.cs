@@ -52,7 +52,9 @@ public class UserStaminaController : MonoBehaviour {
 		}
 		// A count of 10 or more hides the timer; below that it runs.
 		if (stamina_min > 9) {
-			stamina_time_obj.SetActive (false);
+			if (stamina_time_obj != null) {
+				stamina_time_obj.SetActive (false);
+			}
 		} else if (stamina_min < 10) {
 			// タイマー表示
 			if (stamina_time_obj != null) {
@@ -186,11 +188,11 @@ public class UserStaminaController : MonoBehaviour {
 								// befor_stamina may arrive as a number or as a string; a null str
 								// means it is numeric.
 								if(json[0].GetField("befor_stamina").str == null) {
-									stamina_min_label.text = json[0].GetField("befor_stamina").n + string.Empty;
+									if (stamina_min_label != null) stamina_min_label.text = json[0].GetField("befor_stamina").n + string.Empty;
 									stamina_min = (int)json[0].GetField("befor_stamina").n;
 									
 								} else {
-									stamina_min_label.text = json[0].GetField("befor_stamina").str;
+									if (stamina_min_label != null) stamina_min_label.text = json[0].GetField("befor_stamina").str;
 									stamina_min = int.Parse(json[0].GetField("befor_stamina").str);
 								}
 								last_ecovery_time = json[0].GetField("last_ecovery_time").str;
@@ -198,7 +200,7 @@ public class UserStaminaController : MonoBehaviour {
 								SetStaminaTime();
 							}
 						} else {
-							stamina_min_label.text = "0";
+							if (stamina_min_label != null) stamina_min_label.text = "0";
 							stamina_min = 0;
 							last_ecovery_time = string.Empty;
 						}
@@ -209,7 +211,7 @@ public class UserStaminaController : MonoBehaviour {
 			}
 		} else {
 			// On a network error the count shows as zero.
-			stamina_min_label.text = "0";
+			if (stamina_min_label != null) stamina_min_label.text = "0";
 			stamina_min = 0;
 		}
 	}
@@ -241,11 +243,14 @@ public class UserStaminaController : MonoBehaviour {
 		
 		if ( result.error == null ) {
 			if (result.text.IndexOf("NG") == -1) {
-				GetUserStamina();
+				GetStamina();
 				// 選択したステージをいれる
 				StageSelectController.instance.OffTapGuard();
 				string stg_type = PlayerPrefs.GetString ("stg_type", string.Empty);				
 				Application.LoadLevel ("sc" + stg_type);
+			} else {
+				StageSelectController.instance.OffTapGuard();
+				StageSelectController.instance.DoFadeIn();
 			}
 		} else {
 			// On error the tap guard is lifted and the screen fades in so stage select can be used

@@ -49,6 +49,12 @@ public class StageJobs : GameTest
 		Frames(3);
 		Assert.Equal(2, Count("sound: SE_JUMP"));
 		Assert.Equal(Player.transform.position.x / 100f, Get<UISlider>("MapBar").sliderValue, 4);
+
+		Run("load sc1");
+		Frames(1);
+		Find("MapBar").SetActive(false); // a stage with a goal and no map bar runs without the minimap
+		Countdown();
+		Assert.Null(Player.GetComponent<PlayerCtrlNew>().MapSliderCtrl);
 	}
 
 	[Fact]
@@ -72,6 +78,20 @@ public class StageJobs : GameTest
 		Run("key c down");
 		Frames(1);
 		Assert.True(Anim.GetBool("ZENCYU"));
+
+		// Dash held, then jump: lifting the dash finger first leaves the jump finger in slot 0.
+		PlayerCtrl ctrl = Player.GetComponent<PlayerCtrl>();
+		Run("untouch");
+		Until(() => ctrl.jump_flg == 0, "the landing");
+		Run("touch 100 300");
+		Frames(2);
+		Run("touch 700 300");
+		Frames(3);
+		Run("untouch 0");
+		Frames(3);
+		Assert.Equal(2, ctrl.jump_flg); // the jump is still held
+		Frames(120);
+		Assert.False(Shown("BtnDashPush"));
 	}
 
 	// A hit, then the respawn: the life count after it.

@@ -135,6 +135,12 @@ public class TitleJobs : GameTest
 		Until(() => Shown("BanPanel"), "the ban panel");
 		Heard("scene: TopMenu");
 		Assert.Equal(1, PlayerPrefs.GetInt("ban_user"));
+
+		// Still flagged, so the title sets up no labels; its own fetch then finds the ban lifted.
+		WWW.Proxy = Servers.Main.Url;
+		PlayerPrefs.SetString("user_id", Uid + "0123456789");
+		Engine.Load("TopMenu");
+		Until(() => PlayerPrefs.GetInt("ban_user") == 0 && Shown("stamina_min") && Text("stamina_min") == "9", "the title after the ban is lifted");
 	}
 
 	[Fact]
@@ -187,6 +193,14 @@ public class TitleJobs : GameTest
 		Run("click StageSelectController OpenStagePanel");
 		Assert.True(Shown("StaminaPanel"));
 		Frames(60);
+		Assert.Equal("TopMenu", Engine.LoadedLevel);
+
+		Servers.Main.SetStamina(Uid, 1);
+		Title();
+		Servers.Main.SetStamina(Uid, 0); // spent elsewhere: the server answers NG
+		Run("click StageSelectController OpenStagePanel");
+		Until(() => Shown("StageUI"), "the stage select back after the NG reply");
+		Assert.False(Shown("TapGuard"));
 		Assert.Equal("TopMenu", Engine.LoadedLevel);
 	}
 

@@ -28,6 +28,7 @@ namespace UnityEngine
 	{
 		public Vector2 position;
 		public TouchPhase phase;
+		public int fingerId;
 	}
 
 	public static class Input
@@ -36,6 +37,7 @@ namespace UnityEngine
 		static readonly HashSet<string> pressed = new HashSet<string>();
 		static readonly List<Touch> touches = new List<Touch>();
 		static bool mouseDown;
+		static int fingers;
 
 		public static bool GetKey(string name) { return held.Contains(name.ToLowerInvariant()); }
 		public static bool GetKey(KeyCode key) { return GetKey(key.ToString()); }
@@ -50,14 +52,16 @@ namespace UnityEngine
 		public static void PressKey(string name) { name = name.ToLowerInvariant(); held.Add(name); pressed.Add(name); }
 		public static void ReleaseKey(string name) { held.Remove(name.ToLowerInvariant()); }
 		public static void Click(float x, float y) { mousePosition = new Vector3(x, y, 0); mouseDown = true; }
-		public static void AddTouch(float x, float y) { touches.Add(new Touch { position = new Vector2(x, y), phase = TouchPhase.Began }); }
+		public static void AddTouch(float x, float y) { touches.Add(new Touch { position = new Vector2(x, y), phase = TouchPhase.Began, fingerId = fingers++ }); }
 		public static void ClearTouches() { touches.Clear(); }
+		// Lifts one finger: the touches after it move down a slot, as in Unity.
+		public static void RemoveTouch(int index) { touches.RemoveAt(index); }
 
 		internal static void EndFrame()
 		{
 			pressed.Clear();
 			mouseDown = false;
-			for (int i = 0; i < touches.Count; i++) touches[i] = new Touch { position = touches[i].position, phase = TouchPhase.Stationary };
+			for (int i = 0; i < touches.Count; i++) touches[i] = new Touch { position = touches[i].position, phase = TouchPhase.Stationary, fingerId = touches[i].fingerId };
 		}
 		internal static void Clear() { held.Clear(); EndFrame(); touches.Clear(); }
 	}
