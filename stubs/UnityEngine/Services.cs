@@ -61,7 +61,7 @@ namespace UnityEngine
 		{
 			pressed.Clear();
 			mouseDown = false;
-			for (int i = 0; i < touches.Count; i++) touches[i] = new Touch { position = touches[i].position, phase = TouchPhase.Stationary, fingerId = touches[i].fingerId };
+			for (int i = 0; i < touches.Count; i++) { Touch t = touches[i]; t.phase = TouchPhase.Stationary; touches[i] = t; }
 		}
 		internal static void Clear() { held.Clear(); EndFrame(); touches.Clear(); }
 	}
