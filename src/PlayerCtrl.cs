@@ -63,9 +63,9 @@ public class PlayerCtrl : MonoBehaviour
 	public UISlider		DashSliderCtrl;
 	public UISprite		DashSprCtrl;
 
-    private GradientColorKey[] Dash1Grad;
-    private GradientAlphaKey[] Dash2Grad;
-	private Gradient gg;
+    private GradientColorKey[] DashColorKeys;
+    private GradientAlphaKey[] DashAlphaKeys;
+	private Gradient DashGradient;
 
     // ▼Vector3は、3次元の座標を表すことができます。ベクトルと考えても良し、ただ3つの値を持つクラスと考えても良し、です。
     // これで、Playerの出発位置を指定しておくことにしましょう
@@ -142,16 +142,16 @@ public class PlayerCtrl : MonoBehaviour
 		DashPow=0;
         DashSliderCtrl.sliderValue = DashPow;
 
-		Dash1Grad = new GradientColorKey[2];	
-		Dash1Grad [0].color = new Color(0.066666666666666663f,1f,0.26666666666666666f); 		Dash1Grad [0].time = 0.0f;
-		Dash1Grad [1].color = Color.red; 		Dash1Grad [1].time = 1.0f;
+		DashColorKeys = new GradientColorKey[2];	
+		DashColorKeys [0].color = new Color(0.066666666666666663f,1f,0.26666666666666666f); 		DashColorKeys [0].time = 0.0f;
+		DashColorKeys [1].color = Color.red; 		DashColorKeys [1].time = 1.0f;
 		
-		Dash2Grad = new GradientAlphaKey[2];
-		Dash2Grad[0].alpha = 1.0f;		Dash2Grad[0].time = 0.0f;
-		Dash2Grad[1].alpha = 1.0f;		Dash2Grad[1].time = 1.0f;
+		DashAlphaKeys = new GradientAlphaKey[2];
+		DashAlphaKeys[0].alpha = 1.0f;		DashAlphaKeys[0].time = 0.0f;
+		DashAlphaKeys[1].alpha = 1.0f;		DashAlphaKeys[1].time = 1.0f;
 
-        gg = new Gradient();
-        gg.SetKeys(Dash1Grad, Dash2Grad);
+        DashGradient = new Gradient();
+        DashGradient.SetKeys(DashColorKeys, DashAlphaKeys);
 
 
 		fadeCtrl = GameObject.Find("Fade").GetComponent<FadeCtrl>();
@@ -385,7 +385,7 @@ public class PlayerCtrl : MonoBehaviour
 		// The gauge shows the curve of addSpeed. The colour runs the curve again on that value, so
 		// it turns red faster than the bar fills.
 		DashSliderCtrl.sliderValue=PowAC.Evaluate(addSpeed);
-		DashSprCtrl.color=gg.Evaluate(PowAC.Evaluate(DashSliderCtrl.sliderValue));
+		DashSprCtrl.color=DashGradient.Evaluate(PowAC.Evaluate(DashSliderCtrl.sliderValue));
 
 
 		switch(dasw){

@@ -63,9 +63,9 @@ public class PlayerCtrlNew : MonoBehaviour
 	public UISlider DashSliderCtrl;
 	public UISprite DashSprCtrl;
 
-    private GradientColorKey[] Dash1Grad;
-    private GradientAlphaKey[] Dash2Grad;
-    private Gradient gg;
+    private GradientColorKey[] DashColorKeys;
+    private GradientAlphaKey[] DashAlphaKeys;
+    private Gradient DashGradient;
 
 
 	#region StartPos
@@ -279,20 +279,20 @@ public class PlayerCtrlNew : MonoBehaviour
 		DashPow = 0.0f;
 		DashSliderCtrl.sliderValue = DashPow;
 
-        Dash1Grad = new GradientColorKey[2];
-        Dash1Grad[0].color = new Color(0.06666667f, 1.0f, 0.26666668f);
-        Dash1Grad[0].time  = 0.0f;
-        Dash1Grad[1].color = Color.red;
-        Dash1Grad[1].time  = 1.0f;
+        DashColorKeys = new GradientColorKey[2];
+        DashColorKeys[0].color = new Color(0.06666667f, 1.0f, 0.26666668f);
+        DashColorKeys[0].time  = 0.0f;
+        DashColorKeys[1].color = Color.red;
+        DashColorKeys[1].time  = 1.0f;
 
-        Dash2Grad = new GradientAlphaKey[2];
-        Dash2Grad[0].alpha = 1.0f;
-        Dash2Grad[0].time = 0.0f;
-        Dash2Grad[1].alpha = 1.0f;
-        Dash2Grad[1].time = 1.0f;
+        DashAlphaKeys = new GradientAlphaKey[2];
+        DashAlphaKeys[0].alpha = 1.0f;
+        DashAlphaKeys[0].time = 0.0f;
+        DashAlphaKeys[1].alpha = 1.0f;
+        DashAlphaKeys[1].time = 1.0f;
 
-        gg = new Gradient();
-        gg.SetKeys(Dash1Grad, Dash2Grad);
+        DashGradient = new Gradient();
+        DashGradient.SetKeys(DashColorKeys, DashAlphaKeys);
 
        	fadeCtrl = GameObject.Find("Fade").GetComponent<FadeCtrl>();
        	gsCtrl = GameObject.Find("GameSystemController").GetComponent<GameSystemController>();
@@ -627,7 +627,7 @@ public class PlayerCtrlNew : MonoBehaviour
 		// to red at 1.
 		DashSliderCtrl.sliderValue = PowAC.Evaluate(addSpeed); 
 
-		DashSprCtrl.color = gg.Evaluate(PowAC.Evaluate(DashSliderCtrl.sliderValue));
+		DashSprCtrl.color = DashGradient.Evaluate(PowAC.Evaluate(DashSliderCtrl.sliderValue));
 
 		switch (dasw){
 			case dashSW.Init:
