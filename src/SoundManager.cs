@@ -87,20 +87,20 @@ public class SoundManager : MonoBehaviour {
 		// frame.
 		BGMsource.mute 	= volume.Mute;
 		
-		foreach (AudioSource sorce in SEsources) {
-			sorce.mute= volume.Mute;
+		foreach (AudioSource source in SEsources) {
+			source.mute= volume.Mute;
 		}
-		foreach (AudioSource sorce in VoiceSources) {
-			sorce.mute= volume.Mute;
+		foreach (AudioSource source in VoiceSources) {
+			source.mute= volume.Mute;
 		}
 		
 		BGMsource.volume	=volume.BGM;
 
-		foreach (AudioSource sorce in SEsources) {
-			sorce.volume= volume.SE;
+		foreach (AudioSource source in SEsources) {
+			source.volume= volume.SE;
 		}
-		foreach (AudioSource sorce in VoiceSources) {
-			sorce.volume= volume.Voice;
+		foreach (AudioSource source in VoiceSources) {
+			source.volume= volume.Voice;
 		}
 		// Resetting here means the repeat filter in PlaySE only blocks a second request within the
 		// same frame.
@@ -158,10 +158,10 @@ public class SoundManager : MonoBehaviour {
 
 
 		// Uses the first idle source; when all sixteen are busy the sound is dropped.
-		foreach (AudioSource sorce in SEsources) {
-			if(sorce.isPlaying == false){
-				sorce.clip=SE[index];
-				sorce.Play();
+		foreach (AudioSource source in SEsources) {
+			if(source.isPlaying == false){
+				source.clip=SE[index];
+				source.Play();
 				return;
 			}
 		}
@@ -171,9 +171,9 @@ public class SoundManager : MonoBehaviour {
 	/// SE停止
 	/// </summary>
 	public void StopSE(){
-		foreach (AudioSource sorce in SEsources) {
-			sorce.Stop();
-			sorce.clip=null;
+		foreach (AudioSource source in SEsources) {
+			source.Stop();
+			source.clip=null;
 		}
 	}
 	
@@ -186,10 +186,10 @@ public class SoundManager : MonoBehaviour {
 			return;
 		}
 		// Same pooling as SE, but without the per-frame repeat filter.
-		foreach (AudioSource sorce in VoiceSources) {
-			if(sorce.isPlaying == false){
-				sorce.clip=Voice[index];
-				sorce.Play();
+		foreach (AudioSource source in VoiceSources) {
+			if(source.isPlaying == false){
+				source.clip=Voice[index];
+				source.Play();
 				return;
 			}
 		}		
@@ -199,9 +199,9 @@ public class SoundManager : MonoBehaviour {
 	/// ボイス停止
 	/// </summary>
 	public void StopVoice(){
-		foreach (AudioSource sorce in VoiceSources) {
-			sorce.Stop();
-			sorce.clip=null;
+		foreach (AudioSource source in VoiceSources) {
+			source.Stop();
+			source.clip=null;
 		}
 	}
 
