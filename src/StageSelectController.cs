@@ -69,25 +69,21 @@ public class StageSelectController : MonoBehaviour {
 // 次のステージへ
 //=======================================≠
 	public void SetNextPrevButton(){
-		// The local nowStage holds the last stage number and shadows the field; comparisons
-		// against the field use this.nowStage. Before the list is read, three stages are assumed.
+		// Before the list is read, three stages are assumed.
 		int lastStage;
 		int	firstStage;
-		int nowStage;
 		if(scroll_list != null){
 			lastStage	= scroll_list.Count;
 			firstStage	= 1;
-			nowStage 	= scroll_list.Count;
 		}else{
 			lastStage	= 3;
 			firstStage	= 1;
-			nowStage 	= 3;
 		}
-		if(this.nowStage == firstStage){
+		if(nowStage == firstStage){
 			next.enabled 	= true;
 			prev.enabled 	= false;
 			glow_p.enabled	= false;
-		}else if(this.nowStage == nowStage){
+		}else if(nowStage == lastStage){
 			next.enabled 	= false;
 			glow_n.enabled 	= false;
 			prev.enabled 	= true;
