@@ -33,12 +33,12 @@ public class yukiDamaCtrl : MonoBehaviour {
 			return;
 		}
 
-		Vector2 playerPos = (Vector2)player.transform.position;
-		Vector2 haruPos = (Vector2)transform.gameObject.transform.position;
+		Vector2 playerPos = player.transform.position;
+		Vector2 yukiDamaPos = transform.position;
 		// The player's y is used so that only the horizontal gap is measured.
-		Vector2 haruPos_y = new Vector2(haruPos.x, playerPos.y);
+		Vector2 yukiDamaPos_y = new Vector2(yukiDamaPos.x, playerPos.y);
 
-		if (Vector2.Distance(playerPos, haruPos_y) < distance){
+		if (Vector2.Distance(playerPos, yukiDamaPos_y) < distance){
 			r2d.isKinematic = false;
 		}
 	}
