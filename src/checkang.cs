@@ -26,8 +26,6 @@ public class checkang : MonoBehaviour {
 		Vector2 p0 = new Vector2( 1.0f, 0.0f );
 		Vector2 p2 = tv2 - p1;
 		
-		float p10 = Vector3.Angle( p0, p2 );	        //To get the angle between the vectors
-
-		return p10;
+		return Vector3.Angle( p0, p2 );	        //To get the angle between the vectors
 	}
 }

@@ -16,7 +16,7 @@ public class screenToWorld : MonoBehaviour {
 			target = camera.ScreenToWorldPoint(Input.mousePosition + v);
 			// Spawned objects are turned 180 degrees about Y.
 			Quaternion q = Quaternion.Euler(0, 180, 0);
-			GameObject obj = Instantiate(par,target,q) as GameObject;
+			Instantiate(par,target,q);
 		}
 	}
 }

@@ -31,12 +31,12 @@ public class turaraCtrl : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		switch ((int)tsw) {
+		switch (tsw) {
 		// Init moves to Loop on the first frame.
-		case (int)turaraSW.Init:
+		case turaraSW.Init:
 			tsw = turaraSW.Loop;
 			break;
-		case (int)turaraSW.Loop:
+		case turaraSW.Loop:
 			if( PlayerPosChk() ){
 				SoundManager.Instance.PlaySE( SOUNDNUMBER.TURARA );	//トゥーラ
 
@@ -46,24 +46,21 @@ public class turaraCtrl : MonoBehaviour {
 				rigidbody2D.isKinematic = false;
 			}
 			break;
-		case (int)turaraSW.Move:
+		case turaraSW.Move:
 			if(ground_flg){
 				Destroy(gameObject);
 			}
 			break;
-		case (int)turaraSW.Wait:
+		case turaraSW.Wait:
 			break;
 		}
 	}
 
 	private bool PlayerPosChk(){
-		Vector2 turPos;
 		// This uses the hazard's x with the player's y, so only the horizontal gap counts.
 		// Example: the player at x 10 and the hazard at x 12.5 with ON_DIST 3 trigger the drop.
-		Vector2 turPos_y = new Vector2 (transform.position.x, player.transform.position.y);
+		Vector2 turPos = new Vector2 (transform.position.x, player.transform.position.y);
 		Vector2 playerPos = new Vector2 (player.transform.position.x, player.transform.position.y);
-
-		turPos = turPos_y;
 
 		dist = Vector2.Distance (playerPos, turPos);
 		if (dist < ON_DIST) {
@@ -73,13 +70,8 @@ public class turaraCtrl : MonoBehaviour {
 	}
 
 	void OnTriggerExit2D(Collider2D coll){
-		bool flg = false;
 		// The ground flag is set when leaving the trigger, not when entering it.
 		if(coll.gameObject.CompareTag("Groundt")){
-			flg = true;
-		}
-
-		if(flg){
 			ground_flg = true;
 		}
 	}
