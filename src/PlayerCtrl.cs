@@ -87,7 +87,7 @@ public class PlayerCtrl : MonoBehaviour
 	gameSW gsw = gameSW.Init;
 	private float waitTime;
 	public GameSystemController gsCtrl;
-	private PlayerCtrl.dashSW	dasw = PlayerCtrl.dashSW.Init;
+	private dashSW	dasw = dashSW.Init;
 
 	// ミニマップ追加240411
 	public UISlider		MapSliderCtrl;
@@ -314,7 +314,7 @@ public class PlayerCtrl : MonoBehaviour
 				tc1.xy=Input.GetTouch(0).position;
 				int px = (int)(tc1.xy.x);
 				// Touches at exactly half the screen width count as RIGHT, which is jump.
-				if(px < (int)(Screen.width/2)){
+				if(px < Screen.width/2){
 					tc1.lr=ButLR.LEFT;
 				}else{
 					tc1.lr=ButLR.RIGHT;
@@ -329,7 +329,7 @@ public class PlayerCtrl : MonoBehaviour
 				tc2.num=Input.GetTouch(1).fingerId;
 				tc2.xy=Input.GetTouch(1).position;
 				int px = (int)(tc2.xy.x);
-				if(px < (int)(Screen.width/2)){
+				if(px < Screen.width/2){
 					tc2.lr=ButLR.LEFT;
 				}else{
 					tc2.lr=ButLR.RIGHT;
