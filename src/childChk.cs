@@ -4,12 +4,12 @@ public class childChk : MonoBehaviour {
 	public int childNum;
 
 	//当該オブジェクトが表示された時
-	private bool enabled = false;
+	private bool isVisible = false;
 	void OnBecameVisible(){
-		enabled = true;
+		isVisible = true;
 	}
 	void OnBecameInvisible(){
-		enabled = false;
+		isVisible = false;
 	}
 
 	// Use this for initialization
@@ -19,7 +19,7 @@ public class childChk : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		//非表示の時は以下処理を行わない
-		if (!enabled) {
+		if (!isVisible) {
 			return;
 		}
 		//子の数を取る
