@@ -669,7 +669,7 @@ public class PlayerCtrlNew : MonoBehaviour
 				if( isGround || isBlock) {
 					if(DashSliderCtrl.sliderValue >= 0.98f){
 						Mspeed = 0;
-						rigidbody2D.velocity = new Vector2 (0, 0);
+						rigidbody2D.velocity = Vector2.zero;
 						dasw = dashSW.Wait;
 						planm.SetBool ("TIRED",true);
 					}

@@ -662,7 +662,7 @@ public class UIController : MonoBehaviour	{
 					result_ranking_label.gameObject.transform.localScale = mag;
 				} else {
 					// 普通のサイズになっていたらリザルト出現に移行する
-					result_ranking_label.gameObject.transform.localScale = new Vector3(1, 1, 1);
+					result_ranking_label.gameObject.transform.localScale = Vector3.one;
 					resultWaitFrame = resultDispWaitFrame;					                     
 					gsc.state = GameSystemController.State.RESULT;
 				}

@@ -25,7 +25,7 @@ public class negiSet : MonoBehaviour {
 			
 		}
 		eff_obj.transform.localPosition = Vector3.zero;
-		eff_obj.transform.localRotation = Quaternion.Euler (0, 0, 0);
+		eff_obj.transform.localRotation = Quaternion.identity;
 		eff_obj.transform.localScale = Vector3.one;
 	}
 	/// <summary>

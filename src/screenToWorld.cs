@@ -8,7 +8,7 @@ public class screenToWorld : MonoBehaviour {
 	void Update () {
 		// マウスがクリックされたら
 		if (Input.GetMouseButtonDown (0)) {
-			Vector3 a = transform.position - new Vector3(0, 0, 1);
+			Vector3 a = transform.position - Vector3.forward;
 			// 座標を作成
 			Vector3 v = Vector3.forward * Vector3.Distance(transform.position, transform.position - a);
 			
